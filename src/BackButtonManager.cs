@@ -13,10 +13,12 @@ public class BackButtonManager : MonoBehaviour
 
     public void enableBack()
     {
+        backButton.SetActive(true);
     }
 
     public void disableBack()
     {
+        backButton.SetActive(false);
     }
 
     /// <summary>

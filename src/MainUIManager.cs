@@ -174,6 +174,7 @@ public class MainUIManager : MonoBehaviour
 
         yield return 0;
         checkForMarkMainMenu();
+        defiMenu.refreshPlayerCheckMark();
         StartCoroutine(waitForProfileMenu());
         StartCoroutine(waitForSuggestionsMenu());
     }

@@ -38,7 +38,7 @@ public class RankingMenu : MonoBehaviour
     /// Rebuilds every row from scratch. The incoming list is copied, so the filtering and sorting
     /// below never change the caller's list.
     /// </summary>
-    public void fillNewRanking(List<PlayerIFC> allPlayersPassed, bool isGeneral, string dateHistory, string category)
+    public void fillNewRanking(List<PlayerIFC> allPlayersPassed, bool isGeneral, string dateHistory = "", string category = "")
     {
         // Jumps the scroll back to the top so a new ranking always starts at rank 1.
         scroll.verticalNormalizedPosition = 1f;

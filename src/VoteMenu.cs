@@ -31,7 +31,7 @@ public class VoteMenu : MonoBehaviour {
 	private int currentMenu = -1;
 	private bool menuDisplayed;
 
-	private string webhookURL = "https://hooks.slack.com/services/YOUR_WEBHOOK_ID/YOUR_WEBHOOK_KEY/YOUR_WEBHOOK_TOKEN";
+	public string webhookURL = "https://hooks.slack.com/services/YOUR_WEBHOOK_ID/YOUR_WEBHOOK_KEY/YOUR_WEBHOOK_TOKEN";
 
 	private GameObject currentColorButton;
 	public GameObject[] colorNavigation;
