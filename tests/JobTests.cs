@@ -275,6 +275,41 @@ public class JobTests
     }
 
     [Fact]
+    public void MyProfileAsLeaderHasNoRivalAndAGoalToStayAhead()
+    {
+        using League app = new League();
+        PlayerPrefs.SetString("profilename", "ann");
+        app.Start();
+        app.Loaded();
+        app.Click("MainMenu", "goProfil");
+        Assert.Equal("MyProfileMenu", MainUIManager.instance.currentMenu);
+        Assert.Equal("---", app.Text("ProfileMenu/Content/Rival/Name"));
+        Assert.Equal("default-avatar.png", app.Picture("ProfileMenu/Content/Rival/Avatar"));
+        Assert.Equal("bob", app.Text("ProfileMenu/Content/Challenger/Name"));
+        // Nobody is ahead, nor behind on her hardest Speed and Stamina songs.
+        Assert.Equal("<color=#FFBB22>Objectif 1 : Distancer <color=#FFFF00>Cid</color>\nsur \"Timing A\"\nqui est à <color=#FF2200>2.00%</color> derrière.</color>\n\n",
+            app.Text("ProfileMenu/Content/Goals"));
+        Assert.True(app.Shown("ProfileMenu/Content/SwitchProfile"));
+        app.Click("ProfileMenu", "changeProfile");
+        Assert.Equal("MainMenu", MainUIManager.instance.currentMenu);
+    }
+
+    [Fact]
+    public void PastMonthMissingFromTheServiceShowsAnEmptyRanking()
+    {
+        using League app = new League();
+        app.Start();
+        app.Loaded();
+        app.Click("MainMenu", "goRankMonth");
+        app.Click("RankingMenu", "goHistory");
+        Host.Click("HistoryMenu", "goToHistory", "HistoryMenu/Content/Months/Month(Clone)#3/Label");
+        app.Until(() => RetrieveIFC.instance.historyRetrieved && !app.Shown("LoadingMenu"));
+        app.Frames(20);
+        Assert.Equal("Classement du " + League.Month(-3), app.Text("RankingMenu/Content/Title"));
+        Assert.Empty(app.Rows());
+    }
+
+    [Fact]
     public void SuggestionsAreSortedPagedAndAProposalIsSavedListedAndPosted()
     {
         using League app = new League();
@@ -294,6 +329,12 @@ public class JobTests
         Assert.Equal(12, Shown().Length);
         app.Click("VoteMenu", "goSpeed");
         Assert.Equal(new[] { "Song0", "Song6", "Song3", "Song9" }, Shown());
+
+        // Back closes the popups and stays in the list.
+        app.Click("VoteMenu", "displayReminder");
+        app.Escape();
+        Assert.False(app.Shown("VoteMenu/Content/Reminder"));
+        Assert.Equal("SuggestionMenu", MainUIManager.instance.currentMenu);
 
         app.Click("VoteMenu", "displayReminder");
         app.Click("VoteMenu", "displayMenu");
