@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -43,7 +44,7 @@ public sealed class League : IDisposable
             File.WriteAllBytes(Path.Combine(data, file + ".png"), new byte[] { 137, 80, 78, 71 });
         string[] status = { "Ok", "Nok", "Pending", "Pending" };
         string[] types = { "Speed", "Stamina", "Timing" };
-        Table("Suggestions", Enumerable.Range(0, 12).Select(i => new Dictionary
+        Table("Suggestions", Enumerable.Range(0, 12).Select(i => new Dictionary<string, string>
         {
             ["Player"] = "p" + i, ["Song"] = "Song" + i, ["Pack"] = "Pack", ["Type"] = types[i % 3],
             ["Level"] = (10 + i).ToString(), ["Vote"] = i.ToString(), ["ID"] = "1", ["Status"] = status[i % 4],
@@ -56,8 +57,6 @@ public sealed class League : IDisposable
             Player("dan", 4, 4, 4, 4, 0.6f, -1f, -1f, 0.6f, -1f, -1f, 0.6f),
         });
     }
-
-    class Dictionary : System.Collections.Generic.Dictionary<string, string> { }
 
     public static string Month(int offset) => DateTime.Now.AddMonths(offset).ToString("MM'/'yyyy");
 
@@ -87,6 +86,7 @@ public sealed class League : IDisposable
         Frames(1);
     }
 
+    /// <summary>A new start of the app: PlayerPrefs are read again from their file.</summary>
     public void Restart()
     {
         PlayerPrefs.FilePath = PlayerPrefs.FilePath;
