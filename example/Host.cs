@@ -133,7 +133,7 @@ public static class Host
         return shown;
     }
 
-    static IEnumerable<Transform> Children(Transform transform)
+    public static IEnumerable<Transform> Children(Transform transform)
     {
         return Enumerable.Range(0, transform.childCount).Select(transform.GetChild);
     }

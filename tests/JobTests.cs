@@ -319,7 +319,7 @@ public class JobTests
         app.Click("MainMenu", "goVoteMenu");
         VoteMenu vote = MainUIManager.instance.voteMenu;
         Transform list = vote.model.transform.parent;
-        string[] Shown() => Enumerable.Range(0, list.childCount).Select(list.GetChild).Where(t => t.gameObject.activeSelf && t.GetComponent<SongEntry>() != null)
+        string[] Shown() => Host.Children(list).Where(t => t.gameObject.activeSelf && t.GetComponent<SongEntry>() != null)
             .Select(t => t.GetComponent<SongEntry>().title.text).ToArray();
         Assert.Equal(new[] { "Song8", "Song4", "Song0", "Song11", "Song10", "Song7", "Song6", "Song3", "Song2", "Song9" }, Shown());
         Assert.Equal("8 joueurs aiment ce choix !", list.GetChild(1).GetComponent<SongEntry>().likes.text);

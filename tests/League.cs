@@ -114,7 +114,7 @@ public sealed class League : IDisposable
     /// <summary>Every table has answered and the main menu is shown.</summary>
     public void Loaded()
     {
-        Until(() => MainUIManager.instance != null && RetrieveIFC.instance.isAppReady() && !Shown("LoadingMenu"));
+        Until(() => RetrieveIFC.instance.isAppReady() && !Shown("LoadingMenu"));
         Frames(2);
     }
 
@@ -139,7 +139,7 @@ public sealed class League : IDisposable
     public string[] Rows(string part = "Name")
     {
         Transform rows = Host.Find("RankingMenu/Content/Scroll/Rows").transform;
-        return Enumerable.Range(0, rows.childCount).Select(rows.GetChild).Where(t => t.gameObject.activeSelf && t.gameObject.name.StartsWith("Row"))
+        return Host.Children(rows).Where(t => t.gameObject.activeSelf && t.gameObject.name.StartsWith("Row"))
             .Select(t => part.Split('/').Aggregate(t, (child, name) => child.FindChild(name)))
             .Select(t => t.GetComponent<Text>()?.text ?? t.GetComponent<RawImage>().texture?.name).ToArray();
     }

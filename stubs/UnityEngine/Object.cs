@@ -223,7 +223,7 @@ namespace UnityEngine
             siblings().Add(this);
         }
 
-        List<Transform> siblings()
+        internal List<Transform> siblings()
         {
             return parent != null ? parent.children : PlayerLoop.roots;
         }

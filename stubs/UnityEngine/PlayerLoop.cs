@@ -63,7 +63,7 @@ namespace UnityEngine
             foreach (GameObject gameObject in destroyed)
             {
                 gameObject.isDestroyed = true;
-                (gameObject.transform.parent != null ? gameObject.transform.parent.children : roots).Remove(gameObject.transform);
+                gameObject.transform.siblings().Remove(gameObject.transform);
             }
             destroyed.Clear();
             Input.Release();
