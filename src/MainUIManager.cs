@@ -121,9 +121,8 @@ public class MainUIManager : MonoBehaviour
             PlayerPrefs.SetString("lastMonthVisit", lastMonthNotified);
         }
 
-        // Only the month is compared, not the year: a stored "05/2023" seen in May of a later year
-        // is treated as the same month and triggers no winner announcement.
-        if (DateTime.Now.Month != int.Parse(lastMonthNotified.Split('/')[0]))
+        // Any other stored month, of this year or an earlier one, triggers the winner announcement.
+        if (DateTime.Now.Month != int.Parse(lastMonthNotified.Split('/')[0]) || DateTime.Now.Year != int.Parse(lastMonthNotified.Split('/')[1]))
         {
             rankingMenu.historyToRetrieve = lastMonthNotified;
             CloudConnector.GetTable(lastMonthNotified);
@@ -487,6 +486,7 @@ public class MainUIManager : MonoBehaviour
                 if (!string.IsNullOrEmpty(backMenu))
                 {
                     fakeInputBack = false;
+                    isSwitching = true;
                     StartCoroutine(switchMenu(currentMenuContent, backMenuContent, backMenu));
                     // This runs right after the switch starts, which is safe only because
                     // setAutoReturnMenu reads nothing that switchMenu changes on the same frame.
@@ -506,6 +506,7 @@ public class MainUIManager : MonoBehaviour
         switch (comingMenu)
         {
             case "Defi":
+            case "DefiMenu":
                 setReturnMenu(mainMenu.transform.GetChild(0).gameObject, "MainMenu");
                 break;
             case "RankMonth":
@@ -527,9 +528,11 @@ public class MainUIManager : MonoBehaviour
                 setReturnMenu(mainMenu.transform.GetChild(0).gameObject, "MainMenu");
                 break;
             case "MyProfile":
+            case "MyProfileMenu":
                 setReturnMenu(mainMenu.transform.GetChild(0).gameObject, "MainMenu");
                 break;
             case "Suggestion":
+            case "SuggestionMenu":
                 setReturnMenu(mainMenu.transform.GetChild(0).gameObject, "MainMenu");
                 break;
         }

@@ -233,7 +233,7 @@ public class ProfileMenu : MonoBehaviour
 		string songLibTiming = myPlayerLocal.songScores.Find(c => c.songType == "Timing").songName;
 
 		//TIMING
-		if (scoreOnTiming < 0f) {
+		if (scoreOnTiming <= 0f) {
 			tacheDec["Timing"] = "Passer \"" + songLibTiming + "\".";
 			tacheCount["Timing"] = 0 ;
 		}
@@ -265,7 +265,7 @@ public class ProfileMenu : MonoBehaviour
 																"qui est à <color=#FF2200>" + ((scoreOnTiming - advScore)*100f).ToString("0.00") + "%</color> derrière.";
 					// The keep-ahead effort is computed as the cost of a one-point gap, not the
 					// gap to the player behind.
-					tacheCount["Timing"] = calcDifficultyDiff(scoreOnTiming - 1, scoreOnTiming);
+					tacheCount["Timing"] = calcDifficultyDiff(scoreOnTiming - 0.01f, scoreOnTiming);
 				}
 			}
 		}
@@ -304,7 +304,7 @@ public class ProfileMenu : MonoBehaviour
 																"sur \""+songLibStamina+"\"\n"+
 																"qui est à <color=#FF2200>" + ((scoreOnStamina - advScore)*100f).ToString("0.00") + "%</color> derrière.";
 					// A fixed half-point gap sets the effort here, whatever the actual lead.
-					tacheCount["Stamina"] = calcDifficultyDiff(scoreOnStamina - 0.5f, scoreOnStamina);
+					tacheCount["Stamina"] = calcDifficultyDiff(scoreOnStamina - 0.005f, scoreOnStamina);
 				}
 			}
 		}
@@ -341,7 +341,7 @@ public class ProfileMenu : MonoBehaviour
 					tacheDec["Speed"] =  "Distancer <color=#FFFF00>" + uppercaseFirst(adv.name) + "</color>\n" +
 																"sur \""+songLibSpeed+"\"\n"+
 																"qui est à <color=#FF2200>" + ((scoreOnSpeed - advScore)*100f).ToString("0.00") + "%</color> derrière.";
-					tacheCount["Speed"] = calcDifficultyDiff(scoreOnSpeed - 0.5f, scoreOnSpeed);
+					tacheCount["Speed"] = calcDifficultyDiff(scoreOnSpeed - 0.005f, scoreOnSpeed);
 				}
 			}
 		}
@@ -377,24 +377,24 @@ public class ProfileMenu : MonoBehaviour
 	/// </summary>
 	public int calcDifficultyDiff(float scorePlayer, float scoreAdv) {
 		float multiplierIfHigh = 1;
-		// The multiplier tiers are tested against scoreAdv as passed in. Any value below 80 keeps
-		// the multiplier at 1.
-		if (scoreAdv >= 99f) {
+		// The multiplier tiers are tested against scoreAdv as a fraction. Any value below 0.8 (80%)
+		// keeps the multiplier at 1.
+		if (scoreAdv >= 0.99f) {
 			multiplierIfHigh = 100f;
-		} else if (scoreAdv >= 98f) {
+		} else if (scoreAdv >= 0.98f) {
 			multiplierIfHigh = 80f;
-		} else if (scoreAdv >= 96f) {
+		} else if (scoreAdv >= 0.96f) {
 			multiplierIfHigh = 50f;
-		} else if (scoreAdv >= 94f) {
+		} else if (scoreAdv >= 0.94f) {
 			multiplierIfHigh = 20f;
-		} else if (scoreAdv >= 90f) {
+		} else if (scoreAdv >= 0.9f) {
 			multiplierIfHigh = 10f;
-		} else if (scoreAdv >= 80f) {
+		} else if (scoreAdv >= 0.8f) {
 			multiplierIfHigh = 5f;
 		}
 
 		// Both scores are scaled to percentage points before the multiplier applies. For example,
-		// player 0.90 and rival 0.92 with multiplier 1 give (int)(92 - 90) = 2.
+		// player 0.90 and rival 0.92 with multiplier 10 give (int)(10 * (92 - 90)) = 20.
 		return (int) (multiplierIfHigh *(scoreAdv*100f - scorePlayer*100f));
 	}
 
@@ -402,13 +402,12 @@ public class ProfileMenu : MonoBehaviour
 	{
         float score = .0f;
 		// The loop stops before the last entry, so the newest history value is left out of the
-		// sum. The divisor still uses the full Count. For example, [2, 4, 9] gives (2 + 4) / 3 =
-		// 2.
+		// sum and of the divisor. For example, [2, 4, 9] gives (2 + 4) / 2 = 3.
 		for (int i = 0; i < listAverage.Count - 1; i++)
 		{
 			score += listAverage[i];
 		}
-		return score / listAverage.Count;
+		return score / (listAverage.Count - 1);
 	}
 
 	public int calcSum(List<int> listAverage)
@@ -424,6 +423,10 @@ public class ProfileMenu : MonoBehaviour
 
 	
 	public int calcMedian(List<int> listAverage) {
+		// With no entry left once the last is dropped, the median is 0, as calcSum's sum is.
+		if (listAverage.Count <= 1) {
+			return 0;
+		}
 		List<int> pureList = new List<int>();
 		pureList.AddRange(listAverage);
 		// The last entry is dropped before sorting, on a copy so the caller's list is untouched.

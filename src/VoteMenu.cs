@@ -144,27 +144,27 @@ public class VoteMenu : MonoBehaviour {
 			foreach(SongEntry entry in allEntry) {
 				entry.transform.SetAsLastSibling();
 				entry.gameObject.SetActive(entry.typeString.ToLower() == "speed" && count < maxcount);
-				count++;
+				if(entry.typeString.ToLower() == "speed") count++;
 			}
 			break;
 			case 2:
 			foreach(SongEntry entry in allEntry) {
 				entry.transform.SetAsLastSibling();
 				entry.gameObject.SetActive(entry.typeString.ToLower() == "stamina" && count < maxcount);
-				count++;
+				if(entry.typeString.ToLower() == "stamina") count++;
 			}
 			break;
 			case 3:
 			foreach(SongEntry entry in allEntry) {
 				entry.transform.SetAsLastSibling();
 				entry.gameObject.SetActive(entry.typeString.ToLower() == "timing" && count < maxcount);
-				count++;
+				if(entry.typeString.ToLower() == "timing") count++;
 			}
 			break;
 		}
 		// Keeps the spacer below every entry.
 		spaceElement.SetAsLastSibling();
-		// count includes entries of every category, so paging goes on while any entry lies past
+		// count holds the entries of the tab, so paging goes on while one of them lies past
 		// maxcount.
 		if(count > maxcount) {
 			needsScrolling = true;

@@ -215,8 +215,12 @@ public class JobTests
         app.Click("RankingMenu", "goStamina");
         Assert.Equal("Classement Stamina du " + League.Month(-1), app.Text("RankingMenu/Content/Title"));
 
+        // A second press while the menus switch is not taken.
+        Input.Press(KeyCode.Escape);
+        app.Frames(2);
         app.Escape();
         Assert.Equal("History", MainUIManager.instance.currentMenu);
+        Assert.False(app.Shown("RankingMenu/Content"));
         app.Escape();
         Assert.Equal("RankMenu", MainUIManager.instance.currentMenu);
         Assert.Equal("Classement du mois", app.Text("RankingMenu/Content/Title"));
@@ -255,6 +259,8 @@ public class JobTests
     public void ProfileShowsRivalChallengerAndGoals()
     {
         using League app = new League();
+        // Players new to the season have one past month, or none.
+        app.Table("Ranking", new[] { League.Season("ann", 1, 30, 1, 1, 1), League.Season("bob", 2, 20, 2, 3, 2), League.Season("cid", 3, 15, 3, 2, 3), League.Season("dan", 4, 8, 4), League.Season("eve", 5, 2) });
         app.Start();
         app.Loaded();
         app.Click("MainMenu", "goRankMonth");
@@ -267,8 +273,9 @@ public class JobTests
         Assert.Equal("cid", app.Text("ProfileMenu/Content/Challenger/Name"));
         string goals = app.Text("ProfileMenu/Content/Goals");
         Assert.StartsWith("<color=#FFBB22>Objectif 1 : Passer \"Timing A\".</color>", goals);
-        Assert.Contains("Objectif 2 : Battre <color=#FFFF00>Ann</color>\nen faisant <color=#66FF33>+2.00%</color> sur\n\"Stamina B\"", goals);
-        Assert.Contains("Objectif 3 : Battre <color=#FFFF00>Ann</color>\nen faisant <color=#66FF33>+3.00%</color> sur\n\"Speed B\"", goals);
+        // 2% more at 95% is harder than 3% more at 93%.
+        Assert.Contains("Objectif 2 : Battre <color=#FFFF00>Ann</color>\nen faisant <color=#66FF33>+3.00%</color> sur\n\"Speed B\"", goals);
+        Assert.Contains("Objectif 3 : Battre <color=#FFFF00>Ann</color>\nen faisant <color=#66FF33>+2.00%</color> sur\n\"Stamina B\"", goals);
         Assert.False(app.Shown("ProfileMenu/Content/SwitchProfile"));
         app.Escape();
         Assert.Equal("RankMenu", MainUIManager.instance.currentMenu);
@@ -351,8 +358,9 @@ public class JobTests
         app.Until(() => RetrieveIFC.instance.allVoteSong.Count == 13 && app.slack.ToString().Length > 0);
         app.Frames(1);
         Assert.Contains("\"Player\":\"dan\",\"Song\":\"new song\",\"Pack\":\"My Pack\",\"Type\":\"Stamina\",\"Level\":\"13\",\"Vote\":\"0\",\"ID\":\"5\",\"Status\":\"Pending\"", File.ReadAllText(app.TableFile("Suggestions")));
+        // A tab counts its own entries only: Song1, thirteenth of all, is shown.
         app.Click("VoteMenu", "goStamina");
-        Assert.Contains("new song", Shown());
+        Assert.Equal(new[] { "Song4", "Song10", "Song7", "new song", "Song1" }, Shown());
         Assert.Contains("*Dan* a proposé *New song* (13) dans la catégorie Stamina.", app.slack.ToString());
         Assert.False(app.Shown("VoteMenu/Content/Proposition"));
     }

@@ -65,7 +65,7 @@ public sealed class League : IDisposable
 
     static object Song(string name, string type) => new { songName = name, songType = type, stepartist = "Sam", pack = "Pack", level = "12", bannerURI = "" };
 
-    static object Season(string name, int rank, int sum, params int[] history) => new { name, overallRank = rank, sumRank = sum, historyOverallRank = history };
+    public static object Season(string name, int rank, int sum, params int[] history) => new { name, overallRank = rank, sumRank = sum, historyOverallRank = history };
 
     /// <summary>Scores: Speed 1 to 3, Stamina 1 to 3, Timing.</summary>
     public static object Player(string name, int rank, int sp, int st, int ti, params float[] s) => new
