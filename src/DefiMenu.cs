@@ -25,12 +25,12 @@ public class DefiMenu : MonoBehaviour
     public GameObject rules;
 
     /// <summary>
-    /// Fills the three challenge slots once part 0 is ready, then waits for part 1 before setting
-    /// the check marks.
+    /// Fills the three challenge slots once the songs are ready, then waits for the scores before
+    /// setting the check marks.
     /// </summary>
     IEnumerator Start()
     {
-        while (!RetrieveIFC.instance.isPartReady(0))
+        while (!RetrieveIFC.instance.isPartReady(SongOrScore.Songs))
             yield return 0;
 
         int index = 0;
@@ -55,7 +55,7 @@ public class DefiMenu : MonoBehaviour
                 index++;
             }
 
-            while (!RetrieveIFC.instance.isPartReady(1))
+            while (!RetrieveIFC.instance.isPartReady(SongOrScore.Score))
                 yield return 0;
         }
 

@@ -92,11 +92,6 @@ public class RetrieveIFC : MonoBehaviour
         return partReady[(int)part];
     }
 
-    public bool isPartReady(int part)
-    {
-        return partReady[part];
-    }
-
     public bool isAppReady()
     {
         return Array.TrueForAll(partReady, c => c);
