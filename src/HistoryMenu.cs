@@ -15,7 +15,7 @@ public class HistoryMenu : MonoBehaviour
         monthToDisplay = monthToDisplay.AddMonths(-1);
         while(monthToDisplay.Month > 8 || monthToDisplay.Year > 2016)
         {
-            GameObject instantiatedHistoryLine = Instantiate(historyLine, historyLine.transform.position, historyLine.transform.rotation) as GameObject;
+            GameObject instantiatedHistoryLine = Instantiate(historyLine, historyLine.transform.position, historyLine.transform.rotation);
             instantiatedHistoryLine.transform.SetParent(root);
             instantiatedHistoryLine.transform.localScale = Vector3.one;
             instantiatedHistoryLine.transform.localPosition = Vector3.zero;

@@ -324,13 +324,12 @@ public class VoteMenu : MonoBehaviour {
 	}
 
 	IEnumerator postOnSlackCoroutine(string slackURL, string username, string text, string icon) {
-		string post_url = slackURL;
 		WWWForm form = new WWWForm();
 		// The JSON is built by hand, so every value goes through escapeJson to keep quotes and
 		// control characters from breaking it.
 		form.AddField ("payload", "{\"channel\": \"#itgfrenchleague\", \"username\": \""+escapeJson(username)+"\", \"text\": \""+escapeJson(text)+"\", \"icon_emoji\": \""+escapeJson(icon)+"\"}");
 		
-		WWW hs_post = new WWW(post_url, form);
+		WWW hs_post = new WWW(slackURL, form);
 		yield return hs_post;
 		
 		if(hs_post.error != null) {
