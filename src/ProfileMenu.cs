@@ -57,7 +57,7 @@ public class ProfileMenu : MonoBehaviour
 		}
 
 		int myPlace = 0;
-		Dictionary<string, int> rivalRankLap = new Dictionary<string, int>();
+		Dictionary<string, int> rivalRankOffset = new Dictionary<string, int>();
 		List<PlayerIFC> listPlayer = new List<PlayerIFC>();
 		listPlayer.AddRange(RetrieveIFC.instance.overallRanking);
 
@@ -78,7 +78,7 @@ public class ProfileMenu : MonoBehaviour
 				// The offsets from the three orderings (average, sum, median) are added into one
 				// total per player. The first ordering assigns with = and the later ones add with
 				// +=, so the average ordering must stay first.
-				rivalRankLap[listPlayer[i].name] = (i - myPlace);
+				rivalRankOffset[listPlayer[i].name] = (i - myPlace);
 			}
 		}
 
@@ -92,7 +92,7 @@ public class ProfileMenu : MonoBehaviour
 		}
 		for (int i = 0; i < listPlayer.Count; i++) {
 			if (i != myPlace) {
-				rivalRankLap[listPlayer[i].name] += (i - myPlace);
+				rivalRankOffset[listPlayer[i].name] += (i - myPlace);
 			}
 		}
 
@@ -106,16 +106,16 @@ public class ProfileMenu : MonoBehaviour
 		}
 		for (int i = 0; i < listPlayer.Count; i++) {
 			if (i != myPlace) {
-				rivalRankLap[listPlayer[i].name] += (i - myPlace);
+				rivalRankOffset[listPlayer[i].name] += (i - myPlace);
 			}
 		}
 
 		// A total of 0 or below means the player is placed at or ahead of this profile across the
 		// three orderings. Sorting descending puts the one closest to zero first, which is the
 		// nearest player ahead.
-		rivalRankLap = rivalRankLap.Where(c=>c.Value <= 0).OrderByDescending(c=>c.Value).ToDictionary(k => k.Key,v => v.Value);
-		if (rivalRankLap.Count > 0) {
-			rivalName.text = rivalRankLap.ElementAt(0).Key;
+		rivalRankOffset = rivalRankOffset.Where(c=>c.Value <= 0).OrderByDescending(c=>c.Value).ToDictionary(k => k.Key,v => v.Value);
+		if (rivalRankOffset.Count > 0) {
+			rivalName.text = rivalRankOffset.ElementAt(0).Key;
 
 			if (RetrieveIFC.instance.allPlayerProps != null) {
 				PlayerDescIFC findPlayerProps = RetrieveIFC.instance.allPlayerProps.Find(c=>c.name.ToLower() == rivalName.text.ToLower());
@@ -141,7 +141,7 @@ public class ProfileMenu : MonoBehaviour
 		}
 
 		int myPlace = 0;
-		Dictionary<string, int> challengerRankLap = new Dictionary<string, int>();
+		Dictionary<string, int> challengerRankOffset = new Dictionary<string, int>();
 		List<PlayerIFC> listPlayer = new List<PlayerIFC>();
 		listPlayer.AddRange(RetrieveIFC.instance.overallRanking);
 
@@ -155,7 +155,7 @@ public class ProfileMenu : MonoBehaviour
 		}
 		for (int i = 0; i < listPlayer.Count; i++) {
 			if (i != myPlace) {
-				challengerRankLap[listPlayer[i].name] = (i - myPlace);
+				challengerRankOffset[listPlayer[i].name] = (i - myPlace);
 			}
 		}
 
@@ -169,7 +169,7 @@ public class ProfileMenu : MonoBehaviour
 		}
 		for (int i = 0; i < listPlayer.Count; i++) {
 			if (i != myPlace) {
-				challengerRankLap[listPlayer[i].name] += (i - myPlace);
+				challengerRankOffset[listPlayer[i].name] += (i - myPlace);
 			}
 		}
 
@@ -183,15 +183,15 @@ public class ProfileMenu : MonoBehaviour
 		}
 		for (int i = 0; i < listPlayer.Count; i++) {
 			if (i != myPlace) {
-				challengerRankLap[listPlayer[i].name] += (i - myPlace);
+				challengerRankOffset[listPlayer[i].name] += (i - myPlace);
 			}
 		}
 
 		// A positive total means the player is placed behind this profile. The smallest positive
 		// value is the nearest player behind.
-		challengerRankLap = challengerRankLap.Where(c=>c.Value > 0).OrderBy(c=>c.Value).ToDictionary(k => k.Key,v => v.Value);
-		if (challengerRankLap.Count > 0) {
-			challengerName.text = challengerRankLap.ElementAt(0).Key;
+		challengerRankOffset = challengerRankOffset.Where(c=>c.Value > 0).OrderBy(c=>c.Value).ToDictionary(k => k.Key,v => v.Value);
+		if (challengerRankOffset.Count > 0) {
+			challengerName.text = challengerRankOffset.ElementAt(0).Key;
 			
 			if (RetrieveIFC.instance.allPlayerProps != null) {
 				PlayerDescIFC findPlayerProps = RetrieveIFC.instance.allPlayerProps.Find(c=>c.name.ToLower() == challengerName.text.ToLower());

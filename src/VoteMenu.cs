@@ -329,11 +329,11 @@ public class VoteMenu : MonoBehaviour {
 		// control characters from breaking it.
 		form.AddField ("payload", "{\"channel\": \"#itgfrenchleague\", \"username\": \""+escapeJson(username)+"\", \"text\": \""+escapeJson(text)+"\", \"icon_emoji\": \""+escapeJson(icon)+"\"}");
 		
-		WWW hs_post = new WWW(slackURL, form);
-		yield return hs_post;
+		WWW www = new WWW(slackURL, form);
+		yield return www;
 		
-		if(hs_post.error != null) {
-			Debug.Log("error ! " + hs_post.error);
+		if(www.error != null) {
+			Debug.Log("error ! " + www.error);
 		} else {
 			Debug.Log("success !");
 		}

@@ -31,9 +31,9 @@ public class WinnerMenu : MonoBehaviour {
 				if(RetrieveIFC.instance.allPlayerProps != null) {
 					// Names are matched ignoring case. Without a match, the previous texture
 					// stays.
-					PlayerDescIFC obj = RetrieveIFC.instance.allPlayerProps.Find(c => c.name.ToLower().Equals(allWinners[i].name.ToLower()));
-					if(obj != null && obj.avatar != null) {
-						picto[i].texture = obj.avatar;
+					PlayerDescIFC winnerProps = RetrieveIFC.instance.allPlayerProps.Find(c => c.name.ToLower().Equals(allWinners[i].name.ToLower()));
+					if(winnerProps != null && winnerProps.avatar != null) {
+						picto[i].texture = winnerProps.avatar;
 					}
 				}
 				names[i].text = allWinners[i].name.ToLower();
